@@ -15,7 +15,8 @@ namespace Lordalor.Json
         public static string HostCompany = "https://www.hourlog.example/hourlog/empresasV1.php";
 
 
-        public static string Api_Host= "https://www.gymportal.example/";
+        // LORDALOR_API_HOST points the app at another club server, such as a stand-in on this machine.
+        public static string Api_Host= System.Environment.GetEnvironmentVariable("LORDALOR_API_HOST") ?? "https://www.gymportal.example/";
 
         //URLS PARA LOS SERVICIOS WEB DEL CLUB
         public static string API_Login = "bd_userA.php?";
@@ -28,6 +29,14 @@ namespace Lordalor.Json
         public static string API_Pago = "paymentOkFN.php?"; 
         public static string API_Post = $"{Api_Host}listPost.php?";
         public static string API_PostP = $"{Api_Host}postV1.php?";
+
+        //URLS PARA LAS RESERVAS DEL CLUB (relativas a Api_Host)
+        public static string API_Locations = "reservations/locations.php?";
+        public static string API_Resources = "reservations/resources.php?";
+        public static string API_MyReservations = "reservations/myReservations.php?";
+        public static string API_AvailableHours = "reservations/availableHours.php?";
+        public static string API_Reserve = "reservations/reserve.php?";
+        public static string API_CancelReservation = "reservations/cancel.php?";
 
 
         

@@ -1,7 +1,5 @@
 using Lordalor.Data;
 using Lordalor.Infrastructure;
-using Lordalor.Infrastructure.Services;
-using Lordalor.ViewModels.Users;
 using Newtonsoft.Json;
 using Plugin.Media;
 using Plugin.Media.Abstractions;

@@ -3,7 +3,6 @@ using Lordalor.Infrastructure;
 using Lordalor.Domain.Resources;
 using Lordalor.Domain.Reservations;
 using Lordalor.Domain.Locations;
-using Lordalor.Helpers;
 using System.Net.Http;
 
 namespace Lordalor.Pages.Reservations {

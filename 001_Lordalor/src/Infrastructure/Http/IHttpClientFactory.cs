@@ -1,0 +1,9 @@
+using System.Net.Http;
+
+namespace Lordalor.Infrastructure.Http
+{
+    public interface IHttpClientFactory
+    {
+        HttpClient Create();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Lordalor.Infrastructure
+{
+    public interface ITimeZoneService
+    {
+        TimeZoneInfo GetById(string id);
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using Lordalor.Infrastructure;
+
+namespace Lordalor.Services
+{
+    public class TimeZoneService : ITimeZoneService
+    {
+        public TimeZoneInfo GetById(string id)
+        {
+            return TimeZoneInfo.FindSystemTimeZoneById(id);
+        }
+    }
+}

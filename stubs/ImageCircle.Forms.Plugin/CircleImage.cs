@@ -1,0 +1,27 @@
+// Stand-in for Xam.Plugins.Forms.ImageCircle (not served here): an Image with a border; drawing it
+// round is the renderer's work and is not rebuilt.
+using Xamarin.Forms;
+
+namespace ImageCircle.Forms.Plugin.Abstractions
+{
+	public class CircleImage : Image
+	{
+		public static readonly BindableProperty BorderColorProperty =
+			BindableProperty.Create(nameof(BorderColor), typeof(Color), typeof(CircleImage), Color.White);
+
+		public static readonly BindableProperty BorderThicknessProperty =
+			BindableProperty.Create(nameof(BorderThickness), typeof(float), typeof(CircleImage), 0f);
+
+		public Color BorderColor
+		{
+			get => (Color)GetValue(BorderColorProperty);
+			set => SetValue(BorderColorProperty, value);
+		}
+
+		public float BorderThickness
+		{
+			get => (float)GetValue(BorderThicknessProperty);
+			set => SetValue(BorderThicknessProperty, value);
+		}
+	}
+}
