@@ -83,7 +83,7 @@ namespace Lordalor.Device
 	/// <summary>The app's own storage (Forms keeps its image cache there), in the app's data folder.</summary>
 	class PhoneStorage : IIsolatedStorageFile
 	{
-		static string Full(string path) => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "store", path);
+		static string Full(string path) => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "store", path);
 
 		public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
 

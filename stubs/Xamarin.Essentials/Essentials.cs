@@ -17,7 +17,7 @@ namespace Xamarin.Essentials
 
 	public static class Preferences
 	{
-		static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "xamarinessentials.preferences.json");
+		static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "xamarinessentials.preferences.json");
 
 		static Dictionary<string, string> Load()
 			=> File.Exists(FilePath) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath)) : new Dictionary<string, string>();

@@ -15,8 +15,7 @@ namespace Lordalor.Data
 
         public UserDatabaseController()
         {
-            var folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            Directory.CreateDirectory(folder);
+            var folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
             database = new SQLiteConnection(Path.Combine(folder, "Lordalor.db3"));
             database.CreateTable<tblUser>();
         }
