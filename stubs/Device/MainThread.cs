@@ -13,6 +13,8 @@ namespace Lordalor.Device
 	{
 		static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(100);
 		static readonly TimeSpan Longest = TimeSpan.FromSeconds(30);
+		static readonly TimeSpan AfterAnswer = TimeSpan.FromMilliseconds(150);
+		readonly Stopwatch _sinceAnswer = Stopwatch.StartNew();
 		readonly BlockingCollection<(SendOrPostCallback callback, object state)> _queue = new BlockingCollection<(SendOrPostCallback, object)>();
 		readonly IDisposable _subscription;
 		int _requestsUnderWay;
@@ -59,7 +61,7 @@ namespace Lordalor.Device
 						Failed?.Invoke(e);
 					}
 				}
-				else if (Volatile.Read(ref _requestsUnderWay) == 0 || waitingForUser())
+				else if (waitingForUser() || (Volatile.Read(ref _requestsUnderWay) == 0 && _sinceAnswer.Elapsed > AfterAnswer))
 					return;
 			}
 		}
@@ -77,7 +79,10 @@ namespace Lordalor.Device
 			if (value.Key == "System.Net.Http.HttpRequestOut.Start")
 				Interlocked.Increment(ref _requestsUnderWay);
 			else if (value.Key == "System.Net.Http.HttpRequestOut.Stop")
+			{
+				_sinceAnswer.Restart();
 				Interlocked.Decrement(ref _requestsUnderWay);
+			}
 		}
 
 		void IObserver<DiagnosticListener>.OnCompleted()

@@ -24,6 +24,7 @@ namespace Lordalor.Device
 	public class Phone : IDisposable
 	{
 		readonly MainThread _mainThread = new MainThread();
+		readonly System.Threading.SynchronizationContext _before = System.Threading.SynchronizationContext.Current;
 		readonly List<object> _dialogs = new List<object>();
 		readonly List<string> _notes = new List<string>();
 		readonly List<object> _touchables = new List<object>();
@@ -76,6 +77,7 @@ namespace Lordalor.Device
 			MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
 			Xamarin.Essentials.Browser.Opened -= OnBrowserOpened;
 			_mainThread.Stop();
+			System.Threading.SynchronizationContext.SetSynchronizationContext(_before);
 		}
 
 		/// <summary>Carries out one command line, lets the app settle and returns the new screen.</summary>
@@ -328,7 +330,7 @@ namespace Lordalor.Device
 					yield break;
 				case Image image:
 					names.TryGetValue(image, out var imageName);
-					var source = SourceName(image.Source) ?? imageName;
+					var source = string.Join(" ", new[] { imageName, SourceName(image.Source) }.Where(n => n != null));
 					if (tappable)
 						yield return $"[{Number(image)}] image {source}";
 					else if (image.Source is UriImageSource)
