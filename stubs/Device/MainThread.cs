@@ -13,7 +13,7 @@ namespace Lordalor.Device
 	{
 		static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(100);
 		static readonly TimeSpan Longest = TimeSpan.FromSeconds(30);
-		static readonly TimeSpan AfterAnswer = TimeSpan.FromMilliseconds(150);
+		static readonly TimeSpan AfterAnswer = TimeSpan.FromMilliseconds(500);
 		readonly Stopwatch _sinceAnswer = Stopwatch.StartNew();
 		readonly BlockingCollection<(SendOrPostCallback callback, object state)> _queue = new BlockingCollection<(SendOrPostCallback, object)>();
 		readonly IDisposable _subscription;
