@@ -1,28 +1,25 @@
 // Part of the phone stand-in: the phone's one main thread. Every async continuation of the app is
-// posted here and run in order; a step has settled when nothing is queued, no HTTP request is under
-// way and the queue has stayed empty for a moment.
+// posted here and run in order; a step has settled when nothing is queued and no HTTP request of
+// the app is under way (counted from HttpClient's own events, which it writes as a request starts
+// and once its answer has been read).
 using System;
 using System.Collections.Concurrent;
-using System.Collections.Generic;
 using System.Diagnostics;
+using System.Diagnostics.Tracing;
 using System.Threading;
 
 namespace Lordalor.Device
 {
-	public class MainThread : SynchronizationContext, IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+	public class MainThread : SynchronizationContext
 	{
 		static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(100);
 		static readonly TimeSpan Longest = TimeSpan.FromSeconds(30);
-		static readonly TimeSpan AfterAnswer = TimeSpan.FromMilliseconds(500);
-		readonly Stopwatch _sinceAnswer = Stopwatch.StartNew();
 		readonly BlockingCollection<(SendOrPostCallback callback, object state)> _queue = new BlockingCollection<(SendOrPostCallback, object)>();
-		readonly IDisposable _subscription;
-		int _requestsUnderWay;
+		readonly HttpRequests _requests = new HttpRequests();
 
 		public MainThread()
 		{
 			ThreadId = Environment.CurrentManagedThreadId;
-			_subscription = DiagnosticListener.AllListeners.Subscribe(this);
 		}
 
 		public int ThreadId { get; }
@@ -61,44 +58,32 @@ namespace Lordalor.Device
 						Failed?.Invoke(e);
 					}
 				}
-				else if (waitingForUser() || (Volatile.Read(ref _requestsUnderWay) == 0 && _sinceAnswer.Elapsed > AfterAnswer))
+				else if (waitingForUser() || _requests.UnderWay == 0)
 					return;
 			}
 		}
 
-		public void Stop() => _subscription.Dispose();
+		public void Stop() => _requests.Dispose();
 
-		void IObserver<DiagnosticListener>.OnNext(DiagnosticListener listener)
+		class HttpRequests : EventListener
 		{
-			if (listener.Name == "HttpHandlerDiagnosticListener")
-				listener.Subscribe(this, name => name.StartsWith("System.Net.Http.HttpRequestOut", StringComparison.Ordinal));
-		}
+			int _underWay;
 
-		void IObserver<KeyValuePair<string, object>>.OnNext(KeyValuePair<string, object> value)
-		{
-			if (value.Key == "System.Net.Http.HttpRequestOut.Start")
-				Interlocked.Increment(ref _requestsUnderWay);
-			else if (value.Key == "System.Net.Http.HttpRequestOut.Stop")
+			public int UnderWay => Volatile.Read(ref _underWay);
+
+			protected override void OnEventSourceCreated(EventSource source)
 			{
-				_sinceAnswer.Restart();
-				Interlocked.Decrement(ref _requestsUnderWay);
+				if (source.Name == "System.Net.Http")
+					EnableEvents(source, EventLevel.Informational);
 			}
-		}
 
-		void IObserver<DiagnosticListener>.OnCompleted()
-		{
-		}
-
-		void IObserver<DiagnosticListener>.OnError(Exception error)
-		{
-		}
-
-		void IObserver<KeyValuePair<string, object>>.OnCompleted()
-		{
-		}
-
-		void IObserver<KeyValuePair<string, object>>.OnError(Exception error)
-		{
+			protected override void OnEventWritten(EventWrittenEventArgs e)
+			{
+				if (e.EventName == "RequestStart")
+					Interlocked.Increment(ref _underWay);
+				else if (e.EventName == "RequestStop")
+					Interlocked.Decrement(ref _underWay);
+			}
 		}
 	}
 }
