@@ -117,7 +117,7 @@ namespace Lordalor.Server
 			var zone = TimeZoneInfo.FindSystemTimeZoneById(locations.First(l => l.Id == resource.LocationId).TimeZone);
 			for (var hour = resource.Opens; hour < resource.Closes; hour++)
 			{
-				var local = date.Date.AddHours(hour);
+				var local = DateTime.SpecifyKind(date.Date, DateTimeKind.Unspecified).AddHours(hour);
 				yield return new Range
 				{
 					Min = new DateTimeOffset(local, zone.GetUtcOffset(local)),

@@ -73,9 +73,12 @@ namespace Lordalor.Tests
 			return screen;
 		}
 
-		/// <summary>The number the screen gives the first numbered element whose line holds the text.</summary>
+		/// <summary>The number the screen gives the element whose text this is: the last number before it on the first numbered line that holds it.</summary>
 		protected static string N(string screen, string text)
-			=> Regex.Match(screen.Split('\n').First(l => l.TrimStart().StartsWith("[") && l.Contains(text)), @"\[(\d+(\.\d+)?)\]").Groups[1].Value;
+		{
+			var line = screen.Split('\n').First(l => l.TrimStart().StartsWith("[") && l.Contains(text));
+			return Regex.Matches(line.Substring(0, line.IndexOf(text)), @"\[(\d+(\.\d+)?)\]").Last().Groups[1].Value;
+		}
 
 		protected string Tap(string text) => Do("tap " + N(Phone.Screen(), text));
 

@@ -57,10 +57,10 @@ namespace Lordalor.ViewModels.NewsFeed
         #region constructor
         public NewsFeedViewModel(IMvxNavigationService navigationService)
         {
-            // LoadPosts runs synchronously only up to its first await, so posts are added after
-            // the collection below has been created.
-            LoadPosts();
+            // The collection exists before LoadPosts starts: its request can complete at once,
+            // and the posts are then added before the constructor goes on.
             JsonModelPosts = new ObservableCollection<JsonModelPost>();
+            LoadPosts();
             System.Console.WriteLine("hace click");
             _navigationService = navigationService;
         
