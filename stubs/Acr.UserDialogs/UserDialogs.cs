@@ -36,7 +36,6 @@ namespace Acr.UserDialogs
 
 	public class ActionSheetConfig
 	{
-		public string Title { get; set; }
 		public ActionSheetOption Cancel { get; set; }
 		public List<ActionSheetOption> Options { get; } = new List<ActionSheetOption>();
 
@@ -55,9 +54,6 @@ namespace Acr.UserDialogs
 
 	class FormsUserDialogs : IUserDialogs
 	{
-		/// <summary>True while a loading indicator is shown.</summary>
-		public bool Loading { get; private set; }
-
 		static Page CurrentPage
 		{
 			get
@@ -67,9 +63,14 @@ namespace Acr.UserDialogs
 			}
 		}
 
-		public void ShowLoading(string title = null) => Loading = true;
+		// Nothing is drawn here, so the loading indicator has nothing to show.
+		public void ShowLoading(string title = null)
+		{
+		}
 
-		public void HideLoading() => Loading = false;
+		public void HideLoading()
+		{
+		}
 
 		public Task AlertAsync(string message, string title = null, string okText = null)
 			=> CurrentPage.DisplayAlert(title ?? "", message, okText ?? "OK");
@@ -85,7 +86,7 @@ namespace Acr.UserDialogs
 
 		async void Show(ActionSheetConfig config)
 		{
-			var choice = await CurrentPage.DisplayActionSheet(config.Title, config.Cancel?.Text, null,
+			var choice = await CurrentPage.DisplayActionSheet(null, config.Cancel?.Text, null,
 				config.Options.Select(o => o.Text).ToArray());
 			var option = config.Options.FirstOrDefault(o => o.Text == choice)
 				?? (choice == config.Cancel?.Text ? config.Cancel : null);

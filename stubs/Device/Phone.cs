@@ -267,7 +267,7 @@ namespace Lordalor.Device
 		{
 			if (element is VisualElement visual && !visual.IsVisible)
 				yield break;
-			var tappable = element is View view && (view.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
+			var tappable = element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
 			switch (element)
 			{
 				case Label label:

@@ -16,7 +16,6 @@ namespace MvvmCross.IoC
 		void RegisterSingleton<TInterface>(TInterface instance) where TInterface : class;
 		T Resolve<T>() where T : class;
 		object Resolve(Type type);
-		object IoCConstruct(Type type);
 	}
 
 	public class MvxIoCProvider : IMvxIoCProvider
@@ -30,7 +29,7 @@ namespace MvvmCross.IoC
 			=> _factories[typeof(TInterface)] = () => constructor(Resolve<TParameter1>());
 
 		public void RegisterType(Type interfaceType, Type implementationType)
-			=> _factories[interfaceType] = () => IoCConstruct(implementationType);
+			=> _factories[interfaceType] = () => Construct(implementationType);
 
 		public void RegisterSingleton<TInterface>(TInterface instance) where TInterface : class
 			=> _factories[typeof(TInterface)] = () => instance;
@@ -43,10 +42,10 @@ namespace MvvmCross.IoC
 				return factory();
 			if (type.IsInterface || type.IsAbstract)
 				throw new InvalidOperationException($"No implementation registered for {type.FullName}");
-			return IoCConstruct(type);
+			return Construct(type);
 		}
 
-		public object IoCConstruct(Type type)
+		object Construct(Type type)
 		{
 			var constructor = type.GetConstructors(BindingFlags.Public | BindingFlags.Instance)
 				.OrderByDescending(c => c.GetParameters().Length).First();
