@@ -1,5 +1,6 @@
 // Stand-in for the club's web server: the PHP endpoints that the app posts to, answered from the
-// data in seed.json, with what is posted kept in memory while it runs.
+// data in seed.json, with what is posted kept in memory while it runs. Parameters come in the query
+// string, passwords in the posted form.
 // Start: dotnet run --project stubs/Server -- --urls http://127.0.0.1:5080
 using System;
 using System.Globalization;
@@ -27,13 +28,18 @@ namespace Lordalor.Server
 			var app = builder.Build();
 			var methods = new[] { "GET", "POST" };
 
-			app.MapMethods("/bd_userA.php", methods, (HttpRequest r) => Login(r.Query["user_name"], r.Query["user_password"]));
-			app.MapMethods("/hourlog/actualizapss.php", methods, (HttpRequest r) =>
+			app.MapMethods("/bd_userA.php", methods, async (HttpRequest r) =>
 			{
-				var member = Data.MemberByEmail(r.Query["user_name"]);
+				var form = await Form(r);
+				return Login(form["user_name"], form["user_password"]);
+			});
+			app.MapMethods("/hourlog/actualizapss.php", methods, async (HttpRequest r) =>
+			{
+				var form = await Form(r);
+				var member = Data.MemberByEmail(form["user_name"]);
 				if (member != null)
-					member.password = r.Query["user_password"];
-				return Login(r.Query["user_name"], r.Query["user_password"]);
+					member.password = form["user_password"];
+				return Login(form["user_name"], form["user_password"]);
 			});
 			app.MapMethods("/userAccountApp.php", methods, (HttpRequest r)
 				=> Data.MemberByEmail(r.Query["email"]) != null ? "OK" : "No member has that e-mail");
@@ -92,7 +98,7 @@ namespace Lordalor.Server
 				{
 					contract_id = holder.contract_id,
 					email = email,
-					password = r.Query["password"],
+					password = (await Form(r))["password"],
 					name = r.Query["name"],
 					lastname = r.Query["lastname"],
 					gender = r.Query["gender"],
@@ -149,6 +155,10 @@ namespace Lordalor.Server
 				}
 			};
 		}
+
+		/// <summary>The posted form, where credentials travel; empty when none came.</summary>
+		static async Task<IFormCollection> Form(HttpRequest request)
+			=> request.HasFormContentType ? await request.ReadFormAsync() : FormCollection.Empty;
 
 		static string PhotoUrl(HttpRequest request, string photo)
 			=> string.IsNullOrEmpty(photo) ? null : $"{request.Scheme}://{request.Host}/photos/{photo}";

@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using Lordalor.Device;
+using Lordalor.Json;
 using Lordalor.Server;
 using Microsoft.AspNetCore.Builder;
 using Xunit;
@@ -18,12 +22,19 @@ namespace Lordalor.Tests
 	public sealed class ClubFixture : IDisposable
 	{
 		public static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "lordalor-tests-" + Guid.NewGuid().ToString("N"));
+		/// <summary>The query string of every request the server got.</summary>
+		public static readonly ConcurrentQueue<string> Queries = new ConcurrentQueue<string>();
 		readonly WebApplication _server;
 
 		public ClubFixture()
 		{
 			Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
 			_server = ClubServer.Create(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default=Warning" });
+			_server.Use((context, next) =>
+			{
+				Queries.Enqueue(Uri.UnescapeDataString(context.Request.QueryString.Value));
+				return next(context);
+			});
 			_server.StartAsync().GetAwaiter().GetResult();
 			Environment.SetEnvironmentVariable("LORDALOR_API_HOST", _server.Urls.First() + "/");
 		}
@@ -51,6 +62,7 @@ namespace Lordalor.Tests
 		{
 			ClubServer.Data = ClubData.Load(Path.Combine(AppContext.BaseDirectory, "seed.json"));
 			Environment.SetEnvironmentVariable("LORDALOR_NETWORK", null);
+			Constants.Api_Host = Environment.GetEnvironmentVariable("LORDALOR_API_HOST");
 			App.UserDatabase.BorraTabla();
 			File.WriteAllBytes(Photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg=="));
 		}
@@ -78,6 +90,15 @@ namespace Lordalor.Tests
 		{
 			var line = screen.Split('\n').First(l => l.TrimStart().StartsWith("[") && l.Contains(text));
 			return Regex.Matches(line.Substring(0, line.IndexOf(text)), @"\[(\d+(\.\d+)?)\]").Last().Groups[1].Value;
+		}
+
+		/// <summary>Points the app at a port of this machine where nothing answers.</summary>
+		protected static void ServerDown()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			Constants.Api_Host = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/";
+			listener.Stop();
 		}
 
 		protected string Tap(string text) => Do("tap " + N(Phone.Screen(), text));

@@ -29,10 +29,12 @@ namespace Lordalor.Tests
 			Assert.IsType<NewsFeedPage>(Phone.CurrentPage);
 			Assert.Contains("Great match on court 2 today!", screen);
 			Assert.Equal("C-100", App.UserDatabase.GetUser().contract_id);
+			Assert.DoesNotContain("ana123", Xamarin.Essentials.Preferences.Get("UserProfileUrlKey", ""));
+			Assert.DoesNotContain(ClubFixture.Queries, q => q.Contains("ana123"));
 		}
 
 		[Fact]
-		public void Sign_in_refuses_an_empty_field_and_wrong_data()
+		public void Sign_in_refuses_an_empty_field_and_wrong_data_and_alerts_when_the_club_does_not_answer()
 		{
 			Start();
 			Assert.Contains("Empty DATA ! Try Again", SignIn("ana@lordalor.test", ""));
@@ -42,6 +44,10 @@ namespace Lordalor.Tests
 			Do("OK");
 			Assert.IsType<LoginPage>(Phone.CurrentPage);
 			Assert.Null(App.UserDatabase.GetUser());
+
+			ServerDown();
+			Assert.Contains("alert \"No Internet data\"", SignIn("ana@lordalor.test", "ana123"));
+			Assert.StartsWith("== LoginPage", Do("OK"));
 		}
 
 		[Fact]

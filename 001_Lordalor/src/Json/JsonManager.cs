@@ -39,12 +39,12 @@ namespace Lordalor.Json
             try
             {
 
-                //Establece la url mas los parametros....
-                String sUrl4 = "user_name=" + Uri.EscapeDataString(user_name ?? string.Empty) + "&user_password=" + Uri.EscapeDataString(user_password ?? string.Empty);
-                var uri = new Uri(string.Format(Constants.Api_Host + Constants.API_Login + sUrl4, string.Empty));
+                //Establece la url; los parametros van en el cuerpo....
+                var parametros = new Dictionary<string, string> { { "user_name", user_name ?? string.Empty }, { "user_password", user_password ?? string.Empty } };
+                var uri = new Uri(string.Format(Constants.Api_Host + Constants.API_Login, string.Empty));
 
 
-                var content = new StringContent("application/json");
+                var content = new FormUrlEncodedContent(parametros);
                 var response = await client.PostAsync(uri, content);
 
                 if (response.IsSuccessStatusCode)
@@ -130,12 +130,12 @@ namespace Lordalor.Json
             try
             {
 
-                //Establece la url mas los parametros....
-                String sUrl4 = "user_name=" + Uri.EscapeDataString(user_name ?? string.Empty) + "&user_password=" + Uri.EscapeDataString(user_password ?? string.Empty);
-                var uri = new Uri(string.Format(Constants.Api_Host + Constants.API_ActualizaPss + sUrl4, string.Empty));
+                //Establece la url; los parametros van en el cuerpo....
+                var parametros = new Dictionary<string, string> { { "user_name", user_name ?? string.Empty }, { "user_password", user_password ?? string.Empty } };
+                var uri = new Uri(string.Format(Constants.HostCheckHoras + Constants.API_ActualizaPss, string.Empty));
 
 
-                var content = new StringContent("application/json");
+                var content = new FormUrlEncodedContent(parametros);
                 var response = await client.PostAsync(uri, content);
 
                 if (response.IsSuccessStatusCode)

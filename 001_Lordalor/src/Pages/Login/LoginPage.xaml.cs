@@ -62,15 +62,27 @@ namespace Lordalor.Pages.Login
             {
                 if (Convert.ToBoolean(ValidaConexion.ValidaInternet()))
                 {
-                    string UrlPost = "user_name=" + WebUtility.UrlEncode(UserIDEntry.Text) + "&user_password=" + WebUtility.UrlEncode(PasswordEntry.Text);
+                    var PostData = new System.Collections.Generic.Dictionary<string, string> { { "user_name", UserIDEntry.Text }, { "user_password", PasswordEntry.Text } };
 
-                    var uri = new Uri(string.Format(Constants.Api_Host + Constants.API_Login + UrlPost, string.Empty));
+                    var uri = new Uri(string.Format(Constants.Api_Host + Constants.API_Login, string.Empty));
 
-                    var json = new StringContent("application/json");
+                    var json = new FormUrlEncodedContent(PostData);
 
                     UserDialogs.Instance.ShowLoading(); 
-                    var response = await _client.PostAsync(uri, json);
-                    UserDialogs.Instance.HideLoading();
+                    HttpResponseMessage response;
+                    try
+                    {
+                        response = await _client.PostAsync(uri, json);
+                    }
+                    catch (Exception)
+                    {
+                        await DisplayAlert("No Internet data", "Please Check Network", "OK");
+                        return;
+                    }
+                    finally
+                    {
+                        UserDialogs.Instance.HideLoading();
+                    }
 
                     if (response.IsSuccessStatusCode)
                     {
