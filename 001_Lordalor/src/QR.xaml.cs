@@ -56,7 +56,7 @@ namespace Lordalor
 
         /// <summary>
         /// Runs from the constructor without being awaited, so the page can appear before the
-        /// payment banner is set, and exceptions here are not caught by the caller.
+        /// payment banner is set; a club that does not answer gets the network alert.
         /// </summary>
         async void Init()
         {
@@ -87,7 +87,16 @@ namespace Lordalor
                 Uri uri = new Uri(string.Format(Json.Constants.Api_Host + Json.Constants.API_Pago + parametros, string.Empty));
 
                 HttpContent httpContent = new StringContent("application/json");
-                var responseGetAssign = await client.PostAsync(uri, httpContent);
+                HttpResponseMessage responseGetAssign;
+                try
+                {
+                    responseGetAssign = await client.PostAsync(uri, httpContent);
+                }
+                catch (Exception)
+                {
+                    await DisplayAlert("No Internet data", "Please Check Network", "OK");
+                    return;
+                }
 
                 // A failed status leaves the banner empty and colourless, with no alert.
                 if (responseGetAssign.IsSuccessStatusCode)

@@ -39,6 +39,8 @@ namespace Lordalor.Tests
 			Tap("Navigation.add.png");
 			Do($"type {N(Phone.Screen(), "comment1")} Padel on Friday?");
 			Tap("plusIcon.png");
+			Do("");
+			Tap("plusIcon.png");
 			Do(System.IO.Path.GetFullPath(Photo));
 			Assert.Contains("New Post OK", Tap("send.png"));
 
@@ -95,17 +97,24 @@ namespace Lordalor.Tests
 		}
 
 		[Fact]
-		public void Qr_popup_without_network_alerts_and_shows_no_code()
+		public void Qr_popup_without_network_or_an_answer_from_the_club_alerts_and_shows_no_code()
 		{
 			SignedIn();
 			System.Environment.SetEnvironmentVariable("LORDALOR_NETWORK", "none");
 			var popup = Tap("Navigation.qr0.png");
 			Assert.Contains("alert \"No Internet data\"", popup);
 			Assert.DoesNotContain("barcode", popup);
+
+			System.Environment.SetEnvironmentVariable("LORDALOR_NETWORK", null);
+			Do("OK", "back", "back");
+			ServerDown();
+			popup = Tap("Navigation.qr0.png");
+			Assert.Contains("alert \"No Internet data\"", popup);
+			Assert.DoesNotContain("barcode", popup);
 		}
 
 		[Fact]
-		public void Qr_page_shows_a_green_banner_when_paid_and_a_red_one_when_not()
+		public void Qr_page_shows_a_green_banner_when_paid_a_red_one_when_not_and_alerts_when_the_club_does_not_answer()
 		{
 			SignedIn();
 			Phone.App.Dispatcher.BeginInvokeOnMainThread(() => Phone.CurrentPage.Navigation.PushModalAsync(new QR()));
@@ -114,6 +123,10 @@ namespace Lordalor.Tests
 			ClubServer.Data.contracts.Single(c => c.contract_id == "C-100").paid = false;
 			Phone.App.Dispatcher.BeginInvokeOnMainThread(() => Phone.CurrentPage.Navigation.PushModalAsync(new QR()));
 			Assert.Contains("Account :  Offline (on red)", Do(""));
+
+			ServerDown();
+			Phone.App.Dispatcher.BeginInvokeOnMainThread(() => Phone.CurrentPage.Navigation.PushModalAsync(new QR()));
+			Assert.Contains("alert \"No Internet data\"", Do(""));
 		}
 
 		[Fact]
@@ -154,11 +167,14 @@ namespace Lordalor.Tests
 			var step2 = Tap("Next");
 			Do($"date {N(step2, "date")} 2015-03-02", $"pick {N(step2, "Select a gender")} 1", $"pick {N(step2, "Member Typer")} 1");
 			Tap("Upload profile photo");
+			Do("");
+			Tap("Upload profile photo");
 			Do(System.IO.Path.GetFullPath(Photo));
 			Assert.Contains("New Subscription OK", Tap("Sign up"));
 
 			var dani = ClubServer.Data.family.Single(f => f.email == "dani@lordalor.test");
-			Assert.Equal(("C-100", "Male", "Minor", "03/02/2015"), (dani.contract_id, dani.gender, dani.minor, dani.birthdate));
+			Assert.Equal(("C-100", "Male", "Minor", "03/02/2015", "pw1"), (dani.contract_id, dani.gender, dani.minor, dani.birthdate, dani.password));
+			Assert.DoesNotContain(ClubFixture.Queries, q => q.Contains("pw1"));
 			Assert.EndsWith("_photo.png", dani.foto);
 		}
 

@@ -102,7 +102,10 @@ namespace Lordalor.Pages.FamilyMembers
 
 
             if (filePhoto == null)
+            {
+                this.UploadPictureButton.IsVisible = true;
                 return;
+            }
             _fotoFile = filePhoto;
             fotoName = filePhoto.Path.Split('\\').LastOrDefault().Split('/').LastOrDefault();
             fotoTipo = fotoName.Split('\\').LastOrDefault().Split('.').LastOrDefault();
@@ -139,8 +142,8 @@ namespace Lordalor.Pages.FamilyMembers
 
         private async void finalBtn_Clicked(object sender, EventArgs e)
         {
-            HttpClient client = new HttpClient();
-            var multiContent = new MultipartFormDataContent();
+            using HttpClient client = new HttpClient();
+            using var multiContent = new MultipartFormDataContent();
             bool A = false;
             bool B = false;
             bool C = false;
@@ -189,7 +192,9 @@ namespace Lordalor.Pages.FamilyMembers
                 try
                 {
                     MemoryStream ms = new MemoryStream();
-                    var imageBytes = ReadFully(filePhoto.GetStream());
+                    byte[] imageBytes;
+                    using (var photoStream = filePhoto.GetStream())
+                        imageBytes = ReadFully(photoStream);
 
                     string emailT = member.email;
                     DateTime date = fechaNacEntry.Date;
@@ -197,7 +202,6 @@ namespace Lordalor.Pages.FamilyMembers
                     string dateUser = date.ToString("MM/dd/yyyy");
                     var stri = "email=" + EscapeQueryValue(emailEntry.Text)
                                 + "&emailTitular=" + EscapeQueryValue(emailT)
-                                + "&password=" + EscapeQueryValue(passwordEntry.Text)
                                 + "&name=" + EscapeQueryValue(nameEntry.Text)
                                 + "&lastname=" + EscapeQueryValue(lastnameEntry.Text)
                                 + "&gender=" + picker.SelectedItem?.ToString()
@@ -205,6 +209,7 @@ namespace Lordalor.Pages.FamilyMembers
                                 + "&minor=" + pickerMT.SelectedItem?.ToString();
                     var uri = new Uri(string.Format(Json.Constants.API_RegistraFamilyMember + stri, string.Empty));
                     multiContent.Add(new ByteArrayContent(imageBytes), "\"profile_photo\"", "\"" + filePhoto.Path + "\"");
+                    multiContent.Add(new StringContent(passwordEntry.Text ?? string.Empty), "password");
 
 
                     var response = await client.PostAsync(uri, multiContent);

@@ -64,9 +64,10 @@ namespace Lordalor.Pages.Post
 
             filePhoto = file;
             // If the pick is cancelled, the text preview stays visible with no image and the add
-            // button stays hidden.
+            // button comes back, so another photo can be picked.
             if (filePhoto == null)
             {
+                fotoadd.IsVisible = true;
                 return;
             }
 
@@ -100,7 +101,9 @@ namespace Lordalor.Pages.Post
                 if (imageV1.Source != null)
                 {
                     MemoryStream ms = new MemoryStream();
-                    byte[] buffer = ReadFully(filePhoto.GetStream());
+                    byte[] buffer;
+                    using (var photoStream = filePhoto.GetStream())
+                        buffer = ReadFully(photoStream);
                     // The field name and file name are wrapped in literal quotes inside the
                     // multipart header.
                     form.Add(new ByteArrayContent(buffer), "\"profile_photo\"", "\"" + filePhoto.Path + "\"");

@@ -83,9 +83,10 @@ namespace Lordalor.Pages.Profile
                     var ms = new System.IO.MemoryStream();
                     // The picked photo is buffered into memory so its bytes can be posted as a
                     // single ByteArrayContent.
-                    await filePhoto.GetStream().CopyToAsync(ms);
+                    using (var photoStream = filePhoto.GetStream())
+                        await photoStream.CopyToAsync(ms);
 
-                    var uri = new Uri(Constants.API_UpdatePhoto + "email=" + _member.email);
+                    var uri = new Uri(Constants.API_UpdatePhoto + "email=" + Uri.EscapeDataString(_member.email));
 
                     var fileContent = new ByteArrayContent(ms.ToArray());
                     // Name and file name are sent already wrapped in quotes, so the multipart

@@ -64,7 +64,17 @@ namespace Lordalor.Pages.Profile
                 Uri address = new Uri(string.Format(Constants.Api_Host + Constants.API_Pago + parameterssee, string.Empty));
 
                 StringContent httpContent = new StringContent("application/json");
-                HttpResponseMessage response = await client.PostAsync(address, httpContent);
+                HttpResponseMessage response;
+                try
+                {
+                    response = await client.PostAsync(address, httpContent);
+                }
+                catch (Exception)
+                {
+                    // The club did not answer: the code stays hidden, as without internet.
+                    await DisplayAlert("No Internet data", "Please Check Network", "OK");
+                    return;
+                }
                 // A non-success status leaves the code hidden and the popup open, with no message.
                 if (response.IsSuccessStatusCode)
                 {
