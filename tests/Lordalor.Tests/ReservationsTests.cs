@@ -48,6 +48,12 @@ namespace Lordalor.Tests
 			screen = Do("OK");
 			Assert.Contains("Yoga room |  @  | Lordalor Centro", screen);
 			Assert.Single(ClubServer.Data.reservations, r => r.ResourceId == 3 && r.StartTime == NineTomorrow(3).Min);
+			var booked = ClubServer.Data.reservations.Single();
+			ClubServer.Data.reservations.Clear();
+			Tap("Cancel");
+			Assert.Contains("alert \"Error\": No such reservation", Do("OK"));
+			Do("OK");
+			ClubServer.Data.reservations.Add(booked);
 			Assert.Contains("Are you sure you want to cancel?", Tap("Cancel"));
 			Do("OK");
 			Assert.Empty(ClubServer.Data.reservations);

@@ -11,7 +11,7 @@ namespace Lordalor.Pages.Reservations
         {
             var range = value as Range<DateTimeOffset>;
             if (range != null)
-                return $"{range.Min.DateTime:hh\\:mm} - {range.Max.DateTime:hh\\:mm}";
+                return $"{range.Min.DateTime:HH\\:mm} - {range.Max.DateTime:HH\\:mm}";
 
             // Values that are not ranges fall back to ToString, and null stays null.
             return value?.ToString();

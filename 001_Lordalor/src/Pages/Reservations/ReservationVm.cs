@@ -30,13 +30,14 @@ namespace Lordalor.Pages.Reservations {
 
 		public ReservationVm(Reservation reservation, Location location, Resource resource, ITimeZoneService timeZoneService) {
 			_reservation = reservation;
-			// With no location the start keeps its incoming offset, and Location stays null.
+			// With no location start and end keep their incoming offsets, and Location stays null.
 			if (location != null) {
 				var timeZoneInfo = timeZoneService.GetById(location.TimeZone);
 				// Changes the wrapped Reservation itself, not a copy, so every other holder of
-				// that object sees the converted start. Only StartTime is converted, so EndTime
-				// keeps its own offset.
+				// that object sees the converted times. Start and end are both converted, so the
+				// range stays in the location's time.
 				reservation.StartTime = TimeZoneInfo.ConvertTime( reservation.StartTime, timeZoneInfo);
+				reservation.EndTime = TimeZoneInfo.ConvertTime( reservation.EndTime, timeZoneInfo);
 			}
 
 			Location = location?.Name;

@@ -46,7 +46,7 @@ namespace Lordalor.Pages.Reservations
         private List<Location> _locationsList = new List<Location>();
         private List<Resource> _resourcesList = new List<Resource>();
         private ObservableCollection<ReservationVm> _currentReservations = new ObservableCollection<ReservationVm>();
-        private LocationsResourcesVm _selectedLocation = new LocationsResourcesVm();
+        private LocationsResourcesVm _selectedLocation;
         private Location _selectedLocationList;
         private ObservableCollection<DateTimeOffset> _availableDates = new ObservableCollection<DateTimeOffset>();
         private DateTimeOffset? _selectedDate;
@@ -80,9 +80,10 @@ namespace Lordalor.Pages.Reservations
                     var availableHours =
                         await reservationsService.GetAvailableHoursByLocationId(SelectedLocation.Location.Id,
                             SelectedDate.Value);
-                    // The contents are swapped in place, so the LocationAvailableHours setter, and
-                    // its FilteredResources notification, does not run here.
+                    // The contents are swapped in place, so the LocationAvailableHours setter does
+                    // not run here; clearing the previous date's hour refreshes FilteredResources.
                     LocationAvailableHours.Replace(availableHours);
+                    SelectedHour = null;
                     // This merges the slots of every resource at the location into one list,
                     // deduplicated by start time. The first range seen for each start wins. For
                     // example, if resource A offers 09:00–10:00 and resource B offers 09:00–09:30,
@@ -528,10 +529,11 @@ namespace Lordalor.Pages.Reservations
                     return new ObservableCollection<Resource>();
                 }
 
-                // Only resources free at the selected hour are listed. A category of null, "" or
-                // "All" disables category filtering. Results are sorted by name.
+                // Only resources free at the selected hour are listed. Categories match in any
+                // case, as the list title-cases them. A category of null, "" or "All" disables
+                // category filtering. Results are sorted by name.
                 var resources = SelectedLocation.Resources.Where(g => IsResourceAvailable(g))
-                    .Where(x => SelectedCategory == x.Category || SelectedCategory == null || SelectedCategory == "All" || SelectedCategory == "")
+                    .Where(x => string.Equals(SelectedCategory, x.Category, StringComparison.CurrentCultureIgnoreCase) || SelectedCategory == null || SelectedCategory == "All" || SelectedCategory == "")
                     .OrderBy(g => g.Name);
 
                 return new ObservableCollection<Resource>(resources);
@@ -655,8 +657,16 @@ namespace Lordalor.Pages.Reservations
                     }
 
                     // The item is removed only after the cancel call completes. If the call
-                    // throws, the reservation stays in the list.
-                    await _reservationsService.Cancel(reservation.Id);
+                    // throws, the reservation stays in the list and the error is shown.
+                    try
+                    {
+                        await _reservationsService.Cancel(reservation.Id);
+                    }
+                    catch (Exception e)
+                    {
+                        await UserDialogs.Instance.AlertAsync(e.Message, "Error");
+                        return;
+                    }
                     CurrentReservations.Remove(reservation);
                 });
             }
@@ -718,7 +728,12 @@ namespace Lordalor.Pages.Reservations
                 Pins.Add(newPin);
             }
 
-            // The map centres on the first location with a span of 0.03 degrees in each direction.
+            // The map centres on the first location with a span of 0.03 degrees in each direction;
+            // with no locations it stays where it is.
+            if (!LocationsList.Any())
+            {
+                return;
+            }
             var position = new Position(LocationsList.FirstOrDefault().Latitude, LocationsList.FirstOrDefault().Longitude);
             Region = new MapSpan(position, 0.03, 0.03);
         }
