@@ -16,8 +16,8 @@ namespace Lordalor
 
         private async void next1btn_Clicked(object sender, EventArgs e)
         {
-            HttpClient client = new HttpClient();
-            MultipartFormDataContent form = new MultipartFormDataContent();
+            using HttpClient client = new HttpClient();
+            using MultipartFormDataContent form = new MultipartFormDataContent();
             // The two entries are compared exactly, so they must match case and any spaces.
             if (emailEntry.Text == emailEntry1.Text && emailEntry.Text != "" && emailEntry1.Text != "")
             {
@@ -27,7 +27,7 @@ namespace Lordalor
                     // The data travels in the URL, and the posted form is sent empty.
                     string dat = "email=" + Uri.EscapeDataString(emailEntry.Text ?? string.Empty) + "&forgotSubmit=1";
                     Uri uri = new Uri(string.Format(Constants.API_RegistraForgot + dat, string.Empty));
-                    var response = await client.PostAsync(uri, form);
+                    using var response = await client.PostAsync(uri, form);
                     string respJson = await response.Content.ReadAsStringAsync();
                     // A 2xx status alone is not success. The body must be exactly "OK", so any
                     // other text counts as failure.
@@ -43,7 +43,7 @@ namespace Lordalor
                     {
 
                         await DisplayAlert("Ups Error", " Try again ", "OK");
-                        await Navigation.PushModalAsync(new Pages.Profile.ProfilePage());
+                        await Navigation.PushModalAsync(new Pages.Login.LoginPage());
                     }
                 }
                  catch(Exception)

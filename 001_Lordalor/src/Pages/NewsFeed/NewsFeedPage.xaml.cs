@@ -60,9 +60,9 @@ namespace Lordalor.Pages.NewsFeed
                     else
                         await DisplayAlert("Uh oh MP2.0", "Error internet connection", "OK");
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
-
+                    await DisplayAlert("Error", e.Message, "OK");
                 }
 
             }

@@ -1,3 +1,4 @@
+using Acr.UserDialogs;
 using MvvmCross.ViewModels;
 using MvvmCross.Navigation;
 using System;
@@ -76,8 +77,8 @@ namespace Lordalor.ViewModels.NewsFeed
         #endregion
 
         /// <summary>
-        /// Loads posts only when ValidaInternet reports a connection. Any API failure is swallowed,
-        /// so the feed stays empty instead of throwing.
+        /// Loads posts only when ValidaInternet reports a connection. An API failure is shown, and
+        /// the feed stays empty instead of throwing.
         /// </summary>
         async void LoadPosts()
         {
@@ -92,9 +93,9 @@ namespace Lordalor.ViewModels.NewsFeed
                 { 
                   objList = await App.JsonManager.API_ListaPost();
                 }
-                catch
+                catch (Exception e)
                 {
-                    
+                    await UserDialogs.Instance.AlertAsync(e.Message, "Error");
                 }
 
                 // Each post is copied field by field into the bound collection. Adding to the

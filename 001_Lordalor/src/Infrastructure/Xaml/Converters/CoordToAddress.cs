@@ -1,6 +1,7 @@
 using Microsoft.AppCenter.Crashes;
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -17,7 +18,7 @@ namespace Lordalor.Infrastructure.Xaml.Converters
             }
             double latitude = (double)values[0];
             double longitude = (double)values[1];
-            FindAddress(latitude, longitude);
+            FindAddress(latitude, longitude).GetAwaiter().GetResult();
             return _address;
         }
 
@@ -26,11 +27,12 @@ namespace Lordalor.Infrastructure.Xaml.Converters
             throw new NotImplementedException();
         }
         private string _address = "";
-        private async void FindAddress(double latitude, double longitude)
+        private async Task FindAddress(double latitude, double longitude)
         {
+            _address = "";
             try
             {
-                var placemarks = await Geocoding.GetPlacemarksAsync(latitude, longitude);
+                var placemarks = await Geocoding.GetPlacemarksAsync(latitude, longitude).ConfigureAwait(false);
 
                 var placemark = placemarks?.FirstOrDefault();
                 if (placemark != null)
