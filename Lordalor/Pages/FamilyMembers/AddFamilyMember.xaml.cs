@@ -77,7 +77,6 @@ namespace Lordalor.Pages.FamilyMembers
         }
         void OnDateSelected(object sender, DateChangedEventArgs e)
         {
-            var string_date = fechaNacEntry.Date;
             nacimientoValor.Text = "1";
         }
         async void ProfilePicture_Clicked(object sender, System.EventArgs e)
@@ -94,11 +93,10 @@ namespace Lordalor.Pages.FamilyMembers
                 return;
             }
             this.UploadPictureButton.IsVisible = false;
-            MediaFile f = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
+            filePhoto = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
             {
                 PhotoSize = PhotoSize.Small
             });
-            filePhoto = f;
 
 
             if (filePhoto == null)
@@ -144,10 +142,10 @@ namespace Lordalor.Pages.FamilyMembers
         {
             using HttpClient client = new HttpClient();
             using var multiContent = new MultipartFormDataContent();
-            bool A = false;
-            bool B = false;
-            bool C = false;
-            bool D = false;
+            bool birthDateOk = false;
+            bool genderOk = false;
+            bool memberTypeOk = false;
+            bool photoOk = false;
             if (nacimientoValor.Text == "")
             {
                 frameNacimiento.BorderColor = Color.Red;
@@ -155,7 +153,7 @@ namespace Lordalor.Pages.FamilyMembers
             else
             {
                 frameNacimiento.BorderColor = Color.Green;
-                A = true;
+                birthDateOk = true;
             }
             if (genderLabel.Text == "")
             {
@@ -165,7 +163,7 @@ namespace Lordalor.Pages.FamilyMembers
             {
 
                 genderFrame.BorderColor = Color.Green;
-                B = true;
+                genderOk = true;
             }
 
             if (memberTypeLabel.Text == "")
@@ -176,38 +174,34 @@ namespace Lordalor.Pages.FamilyMembers
             {
 
                 memberTypeFrame.BorderColor = Color.Green;
-                C = true;
+                memberTypeOk = true;
             }
             if (filePhoto != null)
             {
-                D = true;
+                photoOk = true;
             }
             else
             {
                 UploadPictureButton.TextColor = Color.Red;
             }
 
-            if (A && B && C && D)
+            if (birthDateOk && genderOk && memberTypeOk && photoOk)
             {
                 try
                 {
-                    MemoryStream ms = new MemoryStream();
                     byte[] imageBytes;
                     using (var photoStream = filePhoto.GetStream())
                         imageBytes = ReadFully(photoStream);
 
-                    string emailT = member.email;
-                    DateTime date = fechaNacEntry.Date;
-
-                    string dateUser = date.ToString("MM/dd/yyyy");
-                    var stri = "email=" + EscapeQueryValue(emailEntry.Text)
-                                + "&emailTitular=" + EscapeQueryValue(emailT)
+                    string dateUser = fechaNacEntry.Date.ToString("MM/dd/yyyy");
+                    var query = "email=" + EscapeQueryValue(emailEntry.Text)
+                                + "&emailTitular=" + EscapeQueryValue(member.email)
                                 + "&name=" + EscapeQueryValue(nameEntry.Text)
                                 + "&lastname=" + EscapeQueryValue(lastnameEntry.Text)
                                 + "&gender=" + picker.SelectedItem?.ToString()
                                 + "&birthdate=" + dateUser
                                 + "&minor=" + pickerMT.SelectedItem?.ToString();
-                    var uri = new Uri(string.Format(Json.Constants.API_RegistraFamilyMember + stri, string.Empty));
+                    var uri = new Uri(string.Format(Json.Constants.API_RegistraFamilyMember + query, string.Empty));
                     multiContent.Add(new ByteArrayContent(imageBytes), "\"profile_photo\"", "\"" + filePhoto.Path + "\"");
                     multiContent.Add(new StringContent(passwordEntry.Text ?? string.Empty), "password");
 
@@ -227,10 +221,10 @@ namespace Lordalor.Pages.FamilyMembers
                         await DisplayAlert("Ups Error", "No Subscription ", "OK");
                         await Navigation.PushModalAsync(new Lordalor.Pages.NewsFeed.NewsFeedPage(), true);
                     }
-                    response = null;}
+                }
                 catch (Exception ex)
                 {
-                    await DisplayAlert("Photo", ex.Message.ToString(), "OK");
+                    await DisplayAlert("Photo", ex.Message, "OK");
                     await Navigation.PushModalAsync(new Lordalor.Pages.Login.LoginPage(), true);
                 }
             }
@@ -250,14 +244,14 @@ namespace Lordalor.Pages.FamilyMembers
             var regex = @"^(?("")("".+?(?<!\\)""@)|(([0-9a-z]((\.(?!\.))|[-!#\$%&'\*\+/=\?\^`\{\}\|~\w])*)(?<=[0-9a-z])@))" +
                 @"(?(\[)(\[(\d{1,3}\.){3}\d{1,3}\])|(([0-9a-z][-\w]*[0-9a-z]*\.)+[a-z0-9][\-a-z0-9]{0,22}[a-z0-9]))$";
             var regexPhone = new Regex(@"[0-9]{10}$");
-            bool R = false;
-            bool R1 = false;
-            bool R2 = false;
-            bool R3 = false;
-            bool R4 = false;
-            bool R5 = false;
-            bool R6 = false;
-            bool R7 = false;
+            bool emailOk = false;
+            bool email1Ok = false;
+            bool emailValid = false;
+            bool email1Valid = false;
+            bool passwordOk = false;
+            bool password1Ok = false;
+            bool nameOk = false;
+            bool lastnameOk = false;
             if (emailEntry.Text == "")
             {
                 emailEntry.PlaceholderColor = Color.Red;
@@ -265,7 +259,7 @@ namespace Lordalor.Pages.FamilyMembers
             else
             {
                 emailEntry.PlaceholderColor = Color.Green;
-                R = true;
+                emailOk = true;
             }
             if (email1Entry.Text == "")
             {
@@ -274,12 +268,12 @@ namespace Lordalor.Pages.FamilyMembers
             else
             {
                 email1Entry.PlaceholderColor = Color.Green;
-                R1 = true;
+                email1Ok = true;
             }
             if (Regex.IsMatch(email, regex))
             {
                 emailEntry.TextColor = Color.Green;
-                R2 = true;
+                emailValid = true;
             }
             else
             {
@@ -289,7 +283,7 @@ namespace Lordalor.Pages.FamilyMembers
             if (Regex.IsMatch(email1, regex))
             {
                 email1Entry.TextColor = Color.Green;
-                R3 = true;
+                email1Valid = true;
             }
             else
             {
@@ -303,7 +297,7 @@ namespace Lordalor.Pages.FamilyMembers
             else
             {
                 passwordEntry.TextColor = Color.Green;
-                R4 = true;
+                passwordOk = true;
             }
             if (password1Entry.Text == "")
             {
@@ -312,7 +306,7 @@ namespace Lordalor.Pages.FamilyMembers
             else
             {
                 password1Entry.TextColor = Color.Green;
-                R5 = true;
+                password1Ok = true;
             }
             if (nameEntry.Text == "")
             {
@@ -321,7 +315,7 @@ namespace Lordalor.Pages.FamilyMembers
             else
             {
                 nameEntry.TextColor = Color.Green;
-                R6 = true;
+                nameOk = true;
             }
             if (lastnameEntry.Text == "")
             {
@@ -330,14 +324,14 @@ namespace Lordalor.Pages.FamilyMembers
             else
             {
                 lastnameEntry.TextColor = Color.Green;
-                R7 = true;
+                lastnameOk = true;
             }
             if (emailEntry.Text != email1Entry.Text || passwordEntry.Text != password1Entry.Text)
             {
                 await DisplayAlert("Email or Password", "Error: Data don't match try again", "OK");
-                R = false;
+                emailOk = false;
             }
-            if (R && R1 && R2 && R3 && R4 && R5 && R6 && R7)
+            if (emailOk && email1Ok && emailValid && email1Valid && passwordOk && password1Ok && nameOk && lastnameOk)
             {
                 frameName.IsVisible = false;
                 frameLastname.IsVisible = false;
@@ -351,7 +345,7 @@ namespace Lordalor.Pages.FamilyMembers
                 genderFrame.IsVisible = true;
                 UploadPictureButton.IsVisible = true;
                 memberTypeFrame.IsVisible = true;
-                finalBtn.IsVisible = true; ;
+                finalBtn.IsVisible = true;
             }
             else
             {
@@ -364,13 +358,11 @@ namespace Lordalor.Pages.FamilyMembers
         void OnPickerSelectedIndexChanged(object sender, EventArgs e)
         {
             var pickerSelected = sender as Picker;
-            var selectedString = pickerSelected.SelectedItem;
             genderLabel.Text = pickerSelected.Items[pickerSelected.SelectedIndex];
         }
         void pickerMT_SelectedIndexChanged(object sender, EventArgs e)
         {
             var pickerSelected = sender as Picker;
-            var selectedString = pickerSelected.SelectedItem;
             memberTypeLabel.Text = pickerSelected.Items[pickerSelected.SelectedIndex];
         }
     }

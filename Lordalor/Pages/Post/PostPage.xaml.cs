@@ -56,13 +56,12 @@ namespace Lordalor.Pages.Post
 
             }
             fotoadd.IsVisible = false;
-            MediaFile file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
+            filePhoto = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
             {
                 PhotoSize = PhotoSize.Small
 
             });
 
-            filePhoto = file;
             // If the pick is cancelled, the text preview stays visible with no image and the add
             // button comes back, so another photo can be picked.
             if (filePhoto == null)
@@ -75,10 +74,10 @@ namespace Lordalor.Pages.Post
             // Takes the text after the last backslash, then after the last slash, so either
             // separator style gives the bare file name. For example, "/storage/DCIM/IMG_1.jpg"
             // becomes "IMG_1.jpg".
-            fotoName = filePhoto.Path.Split(char.Parse(@"\")).LastOrDefault().Split(char.Parse(@"/")).LastOrDefault();
+            fotoName = filePhoto.Path.Split('\\').LastOrDefault().Split('/').LastOrDefault();
             // Takes the text after the last dot as the type. For example, "IMG_1.jpg" gives "jpg",
             // and a name with no dot is returned whole.
-            fotoTipo = fotoName.Split(char.Parse(@"\")).LastOrDefault().Split(char.Parse(@".")).LastOrDefault();
+            fotoTipo = fotoName.Split('\\').LastOrDefault().Split('.').LastOrDefault();
 
             // The factory runs each time the image loads and asks the picked file for a stream
             // every time.
@@ -100,7 +99,6 @@ namespace Lordalor.Pages.Post
                 // after a successful pick.
                 if (imageV1.Source != null)
                 {
-                    MemoryStream ms = new MemoryStream();
                     byte[] buffer;
                     using (var photoStream = filePhoto.GetStream())
                         buffer = ReadFully(photoStream);
@@ -132,7 +130,7 @@ namespace Lordalor.Pages.Post
             catch (Exception d)
             {
                 // Any exception shows its message and leaves the user on this page.
-                await DisplayAlert("Photo", d.Message.ToString(), "OK");
+                await DisplayAlert("Photo", d.Message, "OK");
             }
 
 
