@@ -61,8 +61,7 @@ namespace Lordalor
         async void Init()
         {
             // Asignando datos de usuario logeado
-            DateTime today = DateTime.Now;
-            string date_now = today.ToString("yyyy-MM-dd HH:mm:ss");
+            string date_now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
             member = App.UserDatabase.GetUser();
             profile_photo.Source = "https://www.gym-photos.example/photos/" + member.profile_photo;
@@ -70,16 +69,10 @@ namespace Lordalor
 
             valorinicial.BarcodeValue = member.contract_id + "|" + member.email + "|" + date_now;
 
-            bool conexion = ValidaConexion.ValidaInternet();
-
-            string id_member = "";
-            id_member = member.contract_id;
-
-     
             //Validacion Si Hay Cobranza API
-            if (Convert.ToBoolean(conexion) == true)
+            if (ValidaConexion.ValidaInternet())
             {
-                string parametros = "contract_id=" + id_member;
+                string parametros = "contract_id=" + member.contract_id;
 
                 // The contract id is appended as a query string after the payment path; Format
                 // with an empty argument changes nothing unless the constants contain a
@@ -87,10 +80,10 @@ namespace Lordalor
                 Uri uri = new Uri(string.Format(Json.Constants.Api_Host + Json.Constants.API_Pago + parametros, string.Empty));
 
                 HttpContent httpContent = new StringContent("application/json");
-                HttpResponseMessage responseGetAssign;
+                HttpResponseMessage response;
                 try
                 {
-                    responseGetAssign = await client.PostAsync(uri, httpContent);
+                    response = await client.PostAsync(uri, httpContent);
                 }
                 catch (Exception)
                 {
@@ -99,13 +92,13 @@ namespace Lordalor
                 }
 
                 // A failed status leaves the banner empty and colourless, with no alert.
-                if (responseGetAssign.IsSuccessStatusCode)
+                if (response.IsSuccessStatusCode)
                 {
-                    var total = await responseGetAssign.Content.ReadAsStringAsync();
+                    var pago = await response.Content.ReadAsStringAsync();
 
                     // Only a body of exactly "1" counts as paid; any other text, including "1"
                     // with whitespace or quotes, shows the red offline banner.
-                    if (total == "1")
+                    if (pago == "1")
                     {
                         framePago.BackgroundColor = Color.Green;
                         lblPago.Text = "Welcome to LordaLor";

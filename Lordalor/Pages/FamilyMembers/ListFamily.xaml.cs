@@ -25,14 +25,12 @@ namespace Lordalor.Pages.FamilyMembers
             member = App.UserDatabase.GetUser();
             // The header photo is the fixed photo base address followed by the stored
             // profile_photo value.
-            perfil.Source = ("https://www.gymphotos.example/photos/" + member.profile_photo);
+            perfil.Source = "https://www.gymphotos.example/photos/" + member.profile_photo;
         }
         
         private tblUser member = new tblUser();
         private async void cargaMembers()
         {
-            HttpClient client = new HttpClient();
-            MultipartFormDataContent form = new MultipartFormDataContent();
             member = App.UserDatabase.GetUser();
             
             string contract_id = member.contract_id;
@@ -41,18 +39,16 @@ namespace Lordalor.Pages.FamilyMembers
             {
                 try
                 {
-                    var resultInternet = ValidaConexion.ValidaInternet();
-                    if (Convert.ToBoolean(resultInternet))
+                    if (ValidaConexion.ValidaInternet())
                     {
-                        List<JsonModelFamily> members = null;
-                        members = await App.JsonManager.API_ListaFamilia(contract_id);
+                        List<JsonModelFamily> members = await App.JsonManager.API_ListaFamilia(contract_id);
 
                         if (members.Count > 0)
                         {
                             // The property names foto and name must match the XAML bindings.
                             // Renaming either one blanks that column. A name of "A" with a
                             // lastname of "B" displays as "A B".
-                            ArtsView.ItemsSource = members.Select(f => new { foto = (f.foto), name = f.name + " " + f.lastname });
+                            ArtsView.ItemsSource = members.Select(f => new { foto = f.foto, name = f.name + " " + f.lastname });
                         }
                         else
                         {

@@ -41,11 +41,10 @@ namespace Lordalor.Pages.Login
 
             try
             {
-                tblUser userCorreo1 = null;
-                userCorreo1 = App.UserDatabase.GetUser();
-                if (!string.IsNullOrEmpty(userCorreo1?.email))
+                tblUser storedUser = App.UserDatabase.GetUser();
+                if (!string.IsNullOrEmpty(storedUser?.email))
                 {
-                    UserIDEntry.Text = userCorreo1.email;
+                    UserIDEntry.Text = storedUser.email;
                     PasswordEntry.Focus();
                 }
             }
@@ -60,19 +59,19 @@ namespace Lordalor.Pages.Login
             }
             else
             {
-                if (Convert.ToBoolean(ValidaConexion.ValidaInternet()))
+                if (ValidaConexion.ValidaInternet())
                 {
-                    var PostData = new System.Collections.Generic.Dictionary<string, string> { { "user_name", UserIDEntry.Text }, { "user_password", PasswordEntry.Text } };
+                    var postData = new System.Collections.Generic.Dictionary<string, string> { { "user_name", UserIDEntry.Text }, { "user_password", PasswordEntry.Text } };
 
                     var uri = new Uri(string.Format(Constants.Api_Host + Constants.API_Login, string.Empty));
 
-                    var json = new FormUrlEncodedContent(PostData);
+                    var form = new FormUrlEncodedContent(postData);
 
                     UserDialogs.Instance.ShowLoading(); 
                     HttpResponseMessage response;
                     try
                     {
-                        response = await _client.PostAsync(uri, json);
+                        response = await _client.PostAsync(uri, form);
                     }
                     catch (Exception)
                     {

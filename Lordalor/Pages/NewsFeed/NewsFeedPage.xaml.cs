@@ -41,7 +41,7 @@ namespace Lordalor.Pages.NewsFeed
             {
                 try
                 {
-                    if (Convert.ToBoolean(ValidaConexion.ValidaInternet()))
+                    if (ValidaConexion.ValidaInternet())
                     {
                         posts = await App.JsonManager.API_ListaPost();
 

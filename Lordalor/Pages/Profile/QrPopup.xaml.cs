@@ -55,13 +55,10 @@ namespace Lordalor.Pages.Profile
             valorinicial.IsVisible = false;
 
             valorinicial.BarcodeValue = member.contract_id + "|" + member.email + "|"+ fecha;
-            bool responsevalida = ValidaConexion.ValidaInternet();
-            string contractid = "";
-            contractid = member.contract_id;
-            if (Convert.ToBoolean(responsevalida))
+            if (ValidaConexion.ValidaInternet())
             {
-                string parameterssee = "contract_id=" + contractid;
-                Uri address = new Uri(string.Format(Constants.Api_Host + Constants.API_Pago + parameterssee, string.Empty));
+                string parametros = "contract_id=" + member.contract_id;
+                Uri address = new Uri(string.Format(Constants.Api_Host + Constants.API_Pago + parametros, string.Empty));
 
                 StringContent httpContent = new StringContent("application/json");
                 HttpResponseMessage response;

@@ -82,12 +82,8 @@ namespace Lordalor.ViewModels.NewsFeed
         /// </summary>
         async void LoadPosts()
         {
-            HttpClient client = new HttpClient();
-            MultipartFormDataContent form = new MultipartFormDataContent();
             List<JsonModelPost> objList = new List<JsonModelPost>();
-            bool countResult;
-            countResult = Convert.ToBoolean(ValidaConexion.ValidaInternet());
-            if (countResult == true)
+            if (ValidaConexion.ValidaInternet())
             {
                 try
                 { 
