@@ -71,8 +71,8 @@ namespace Lordalor.Json
             List<JsonModelFamily> ItemsJson = new List<JsonModelFamily>();
             try
             {
-                String sUrl4 = $"contract_id={contract_id}";
-                var uri = new Uri(string.Format(Constants.API_ListaFamily + sUrl4, string.Empty));
+                String sUrl = $"contract_id={contract_id}";
+                var uri = new Uri(string.Format(Constants.API_ListaFamily + sUrl, string.Empty));
 
                 var content = new StringContent("application/json");
                 var response = await client.PostAsync(uri, content);
@@ -95,8 +95,8 @@ namespace Lordalor.Json
             List<JsonModelPost> ItemsJson = new List<JsonModelPost>();
             try
             {
-                String sUrl4 = "listpost=1";
-                var uri = new Uri(string.Format(Constants.API_Post + sUrl4, string.Empty));
+                String sUrl = "listpost=1";
+                var uri = new Uri(string.Format(Constants.API_Post + sUrl, string.Empty));
 
                 var content = new StringContent("application/json");
                 var response = await client.PostAsync(uri, content);

@@ -94,9 +94,9 @@ namespace Lordalor.Pages.Profile
                     content.Add(fileContent, "\"profile_photo\"", "\"" + filePhoto.Path + "\"");
 
                     var response = await httpClient.PostAsync(uri, content);
-                    UserProfileService _userService = new UserProfileService();
+                    UserProfileService userService = new UserProfileService();
 
-                    var usuario = await _userService.ObtenerUsuario();
+                    var usuario = await userService.ObtenerUsuario();
 
                     // The local user row is replaced with the server copy before the status check,
                     // so even a failed upload refreshes _member; only the view update waits on

@@ -501,7 +501,7 @@ namespace Lordalor.Pages.Reservations
                             }
                             else
                             {
-                                pin.Icon = BitmapDescriptorFactory.DefaultMarker((Color)System.Drawing.Color.Goldenrod);
+                                pin.Icon = BitmapDescriptorFactory.DefaultMarker(System.Drawing.Color.Goldenrod);
                                 SelectedLocation = (LocationsResourcesVm)pin.Tag;
                             }
                         }
@@ -616,7 +616,7 @@ namespace Lordalor.Pages.Reservations
                 return new Command(o =>
                 {
                     // Forwards the map's pin click with no sender.
-                    Map_PinCLicked(null, (PinClickedEventArgs)o);
+                    Map_PinClicked(null, (PinClickedEventArgs)o);
                 });
             }
         }
@@ -742,11 +742,11 @@ namespace Lordalor.Pages.Reservations
         /// Highlights the clicked pin, resets every other pin, and loads that location's
         /// categories.
         /// </summary>
-        private async void Map_PinCLicked(object sender, PinClickedEventArgs e)
+        private async void Map_PinClicked(object sender, PinClickedEventArgs e)
         {
             // Marking the event handled stops the map's default pin-click behaviour.
             e.Handled = true;
-            e.Pin.Icon = BitmapDescriptorFactory.DefaultMarker((Color)System.Drawing.Color.Goldenrod);
+            e.Pin.Icon = BitmapDescriptorFactory.DefaultMarker(System.Drawing.Color.Goldenrod);
             foreach (var pin in Pins)
             {
                 if (pin != e.Pin)

@@ -11,7 +11,7 @@ namespace Lordalor.Pages.Terms
         public TermsPage()
         {
             InitializeComponent();
-            Wview.Source = System.Convert.ToString("https://www.gymportal.example/files/PrivacyPolicy.pdf");
+            Wview.Source = "https://www.gymportal.example/files/PrivacyPolicy.pdf";
             tblUser user = App.UserDatabase.GetUser();
             // The photo URL is the base path plus the stored profile_photo file name of the local
             // user.
